@@ -37,7 +37,7 @@ namespace Resto.Front.Api
 
             public void Error(string message) => Console.WriteLine($"ERROR {message}");
 
-            public void Error(string message, Exception exception) => Console.WriteLine($"ERROR {message}{Environment.NewLine}{exception}");
+            public void Error(string message, Exception exception) => Error(message + Environment.NewLine + exception);
         }
 
         private sealed class Operations : IOperationService
