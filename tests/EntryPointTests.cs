@@ -63,11 +63,12 @@ namespace Plugin.Tests
                 logger.Error(exception, "failed");
                 logger.Error("error");
                 logger.Information("{Amount}", 1.5);
-                logger.Fatal("fatal");
+                logger.Warning("warning");
+                logger.Fatal(exception, "fatal");
             }
 
             Assert.Equal(
-                new (string, string, Exception)[] { ("ErrorWithException", "failed", exception), ("Error", "error", null), ("Info", "1,5", null), ("Warn", "fatal", null) },
+                new (string, string, Exception)[] { ("ErrorWithException", "failed", exception), ("Error", "error", null), ("Info", "1,5", null), ("Warn", "warning", null), ("ErrorWithException", "fatal", exception) },
                 _log.Calls);
         }
 

@@ -15,20 +15,19 @@ namespace Plugin.LogEventSinks
         }
 
         /// <summary>
-        /// Fatal falls through to Warn here like Debug and Verbose, since only Error and
-        /// Information have their own branches.
+        /// Fatal goes to the terminal log as an error; Debug and Verbose fall through to Warn.
         /// </summary>
         public void Emit(LogEvent logEvent)
         {
             var message = logEvent.RenderMessage(_formatProvider);
-            // Errors that carry an exception pass it on so the terminal log keeps the stack trace.
-            if (logEvent.Level == LogEventLevel.Error && logEvent.Exception != default(Exception))
+            // Errors (and Fatal) that carry an exception pass it on so the terminal log keeps the stack trace.
+            if (logEvent.Level >= LogEventLevel.Error && logEvent.Exception != default(Exception))
             {
                 PluginContext.Log.Error(message, logEvent.Exception);
                 return;
             }
 
-            if (logEvent.Level == LogEventLevel.Error)
+            if (logEvent.Level >= LogEventLevel.Error)
             {
                 PluginContext.Log.Error(message);
                 return;
