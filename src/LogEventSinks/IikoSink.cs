@@ -21,7 +21,7 @@ namespace Plugin.LogEventSinks
         {
             var message = logEvent.RenderMessage(_formatProvider);
             // Errors (and Fatal) that carry an exception pass it on so the terminal log keeps the stack trace.
-            if (logEvent.Level >= LogEventLevel.Error && logEvent.Exception != default(Exception))
+            if (logEvent.Level >= LogEventLevel.Error && logEvent.Exception != null)
             {
                 PluginContext.Log.Error(message, logEvent.Exception);
                 return;
